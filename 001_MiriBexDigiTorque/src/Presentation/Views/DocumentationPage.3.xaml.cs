@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MiriBex.DigiTorque.Presentation.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DocumentationPage : ContentPage
+    {
+        public DocumentationPage()
+        {
+            // Builds the layout from markup; named elements are null until then.
+            InitializeComponent();
+        }
+    }
+}
