@@ -1,9 +1,11 @@
 using Prism;
 using Prism.Ioc;
+using Prism.Plugin.Popups;
 using Prism.Unity;
+using MiriBex.DigiTorque.Domain;
 using MiriBex.DigiTorque.Presentation;
 using MiriBex.DigiTorque.Properties;
-using MiriBex.DigiTorque.View;
+using MiriBex.DigiTorque.Presentation.Views;
 using Syncfusion.Licensing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -38,6 +40,27 @@ namespace MiriBex.DigiTorque
 
             InitLocalization();
             await NavigationService.NavigateAsync("AppNavigationPage/StartPage");
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterPopupNavigationService();
+
+            containerRegistry.RegisterForNavigation<AppNavigationPage>();
+            containerRegistry.RegisterForNavigation<StartPage>();
+            containerRegistry.RegisterForNavigation<ConnectPage>();
+            containerRegistry.RegisterForNavigation<HomePage>();
+            containerRegistry.RegisterForNavigation<InformationPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<PasswordPage>();
+            containerRegistry.RegisterForNavigation<PasswordEntryPage>();
+            containerRegistry.RegisterForNavigation<AdjustmentPage>();
+            containerRegistry.RegisterForNavigation<DocumentationPage>();
+
+            containerRegistry.Register<IMeasureTypeProvider, MeasureTypeProvider>();
+            containerRegistry.Register<IAdjustmentTorqueProvider, AdjustmentTorqueProvider>();
+            containerRegistry.Register<IAdjustmentTorqueRawValueCalculator, AdjustmentTorqueRawValueCalculator>();
+            containerRegistry.Register<ITorqueValueConverter, TorqueValueConverter>();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 
 using Prism.Commands;
-using Prism.Events;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;

@@ -120,7 +120,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
 
                         // Any result other than Success counts as a failure and leaves the page
                         // waiting for another tap.
-                        if (await _nfcDevice.RequestWriteSettingsToTagAsync(e.ReadTag, _nfcWriteMode) == NfcWriteResult.Success)
+                        if (await _nfcDevice.RequestWriteSettingsToTagAsync(e.ReadTag, _nfcWriteMode) == NfcResult.DoneOK)
                         {
                             // yay, everything worked out
                             _nfcDevice.PlaySuccessSound();

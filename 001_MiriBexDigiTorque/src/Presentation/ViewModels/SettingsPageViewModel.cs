@@ -157,7 +157,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             {
                 if (_tagToWrite != null)
                 {
-                    MeasureUnits measUnit = MeasUnit.Equals(Resources.MeasUnit_Metric) ? Infrastructure.Nfc.Tag.MeasureUnits.METRIC : Infrastructure.Nfc.Tag.MeasureUnits.IMPERIAL;
+                    MeasureUnits measUnit = MeasUnit.Equals(Resources.MeasUnit_Metric) ? Infrastructure.Nfc.Tag.MeasureUnits.Metric : Infrastructure.Nfc.Tag.MeasureUnits.Imperial;
 
                     return !(_tagToWrite.Firstname.Equals(Firstname) &&
                              _tagToWrite.Lastname.Equals(Lastname) &&
@@ -268,7 +268,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             _tagToWrite.ReCalibDate_Day = (byte)RecalibrationDate.Day;
             _tagToWrite.ReCalibDate_Month = (byte)RecalibrationDate.Month;
             _tagToWrite.ReCalibDate_Year = (ushort)RecalibrationDate.Year;
-            MeasureUnits measurementUnit = MeasUnit == Resources.MeasUnit_Metric ? Infrastructure.Nfc.Tag.MeasureUnits.METRIC : Infrastructure.Nfc.Tag.MeasureUnits.IMPERIAL;
+            MeasureUnits measurementUnit = MeasUnit == Resources.MeasUnit_Metric ? Infrastructure.Nfc.Tag.MeasureUnits.Metric : Infrastructure.Nfc.Tag.MeasureUnits.Imperial;
 
             _tagToWrite.MeasUnit = measurementUnit;
             _tagToWrite.ValueChanged = true;

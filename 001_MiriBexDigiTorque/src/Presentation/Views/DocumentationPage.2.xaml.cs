@@ -561,5 +561,12 @@ namespace MiriBex.DigiTorque.Presentation.Views {
             _ScrollView_0.Content = _Grid_0;
             this.Content = _ScrollView_0;
         }
+
+        /// <summary>
+        /// Loads the page from the XAML that a runtime provider supplies.
+        /// </summary>
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(DocumentationPage));
+        }
     }
 }

@@ -1,5 +1,3 @@
-using Prism.Common;
-using Prism.Events;
 using Prism.Ioc;
 using Prism.Services;
 
