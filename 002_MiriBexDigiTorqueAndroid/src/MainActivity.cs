@@ -71,6 +71,14 @@ namespace MiriBex.DigiTorque.Android
             _nfcDevice.OnResume();
         }
 
+        protected override void OnPause()
+        {
+            base.OnPause();
+            // Reader mode belongs to the foreground activity, so it is dropped here and restored in
+            // OnResume.
+            _nfcDevice.OnPause();
+        }
+
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);

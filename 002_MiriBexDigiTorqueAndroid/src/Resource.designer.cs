@@ -9,7 +9,42 @@ namespace MiriBex.DigiTorque.Android {
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f030000
+			public const int Tabbar = 2130903040;
+			
+			// aapt resource value: 0x7f030001
+			public const int Toolbar = 2130903041;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class Raw {
+			
+			// aapt resource value: 0x7f040000
+			public const int Confirm = 2130968576;
+			
+			// aapt resource value: 0x7f040001
+			public const int Error = 2130968577;
+			
+			static Raw() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Raw() {
+			}
+		}
+		
 		public partial class Style {
+			
+			// aapt resource value: 0x7f050000
+			public const int MainTheme = 2131034112;
 			
 			static Style() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -120,7 +120,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
             _nfcATag = NfcA.Get(tag);
 
             // The tag is stored so RequestWriteSettingsToTagAsync can write to the last discovered
-            // tag. A non NFC-A tag sets the field to null, so a later write returns TagNotFound.
+            // tag. A non NFC-A tag sets the field to null, so a later write returns NoTagConnected.
             if (_nfcATag != null)
             {
                 // Tag discovered, read the tag.
@@ -129,7 +129,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
             else
             {
                 // Read failure, tag not supported.
-                NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.UnsupportedTag);
+                NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.InvalidTag);
                 Invoke(NfcTagReadFailed, args);
                 PlayFailureSound();
             }
@@ -146,9 +146,9 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
         public async Task<NfcResult> RequestWriteSettingsToTagAsync(DigiTorqueNfcATag tagToWrite, NfcWriteMode nfcWriteMode)
         {
-            // This stays TagNotFound when the tag is gone, not connected, or gives an unexpected
+            // This stays NoTagConnected when the tag is gone, not connected, or gives an unexpected
             // GET_VERSION reply.
-            NfcResult nfcResult = NfcResult.TagNotFound;
+            NfcResult nfcResult = NfcResult.NoTagConnected;
 
             try
             {
@@ -171,8 +171,8 @@ namespace MiriBex.DigiTorque.Android.Nfc
                         // Determine the writing mode.
                         switch (nfcWriteMode)
                         {
-                            // Write all settings.
-                            case NfcWriteMode.All:
+                            // Write the personalization: owner texts, unit and recalibration date.
+                            case NfcWriteMode.Personalization:
                                 // Let's do it step by step of PAGE_LEN.
                                 for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
                                 {
@@ -230,7 +230,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
                                 // Pages are written in this order. An IOException partway through
                                 // leaves the earlier pages written and the later ones unchanged,
-                                // and the result is LostConnection.
+                                // and the result is ConnectionLost.
                                 for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
                                 {
                                     int pageNr = (56 / tagToWrite.PageLen) + i;
@@ -240,8 +240,8 @@ namespace MiriBex.DigiTorque.Android.Nfc
                                 }
                                 break;
 
-                            // Write only monitor and test data.
-                            case NfcWriteMode.MonitorAndTest:
+                            // Write only the password.
+                            case NfcWriteMode.Password:
                                 for (int i = 0; i < 8 / tagToWrite.PageLen; ++i)
                                 {
                                     int pageNr = (180 / tagToWrite.PageLen) + i;
@@ -251,9 +251,9 @@ namespace MiriBex.DigiTorque.Android.Nfc
                                 }
                                 break;
 
-                            // Adapter reference table.
-                            case NfcWriteMode.Adapters:
-                                // The adapter table pages are written in this fixed order, not by
+                            // Write the adjustment: calibration points, gain and offset.
+                            case NfcWriteMode.Adjustment:
+                                // The calibration pages are written in this fixed order, not by
                                 // ascending address.
                                 for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
                                 {
@@ -317,7 +317,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
                         // Success means no IOException was thrown. The replies to write commands
                         // are not inspected.
-                        nfcResult = NfcResult.Success;
+                        nfcResult = NfcResult.DoneOK;
                     }
                 }
             }
@@ -325,7 +325,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
             {
                 // TagLostException derives from IOException, so removing the tag mid-write also
                 // ends here.
-                nfcResult = NfcResult.LostConnection;
+                nfcResult = NfcResult.ConnectionLost;
             }
 
             return nfcResult;
@@ -385,7 +385,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
                 {
                     // Only transport errors raise an event here. A wrong acknowledgement just
                     // returns false, and the caller then raises no event.
-                    NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.TagAuthenticationFailed);
+                    NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.AuthenticationFailed);
                     Invoke(NfcTagReadFailed, args);
                     PlayFailureSound();
                 }
@@ -492,7 +492,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
                     else
                     {
                         // Read failure, data could not be parsed.
-                        NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.FailureParsingData);
+                        NfcTagReadFailedEventArgs args = new NfcTagReadFailedEventArgs(NfcResult.ReadFailed);
                         Invoke(NfcTagReadFailed, args);
                         PlayFailureSound();
                     }
