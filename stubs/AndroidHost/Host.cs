@@ -288,7 +288,7 @@ namespace AndroidHost
                     text.AppendLine(entry.Text);
                     break;
                 case Entry entry:
-                    text.AppendLine($"{Number(entry, usable)}entry: {(string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.Text)}");
+                    text.AppendLine($"{Number(entry, usable)}entry: {(string.IsNullOrEmpty(entry.Text) && entry.Placeholder != null ? "(" + entry.Placeholder + ")" : entry.Text)}");
                     break;
                 case Picker picker:
                     text.AppendLine($"{Number(picker, usable)}picker {picker.Title}: {picker.SelectedItem} (of {string.Join(", ", picker.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())})");

@@ -3,6 +3,7 @@
 // apps' activities, alerts and the date dialog. A device is not rebuilt; this lets the app's code run.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -104,6 +105,8 @@ namespace Android.Simulation
             var launcher = AppAssembly.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             MainLoop.Post(() =>
             {
+                // As on Xamarin.Android, the app's main thread starts in the culture of the phone's locale.
+                CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(Locale);
                 PopupNavigation.Instance.PopAllAsync();
                 Android.App.Application.Context = new Android.App.Application();
                 ForegroundActivity = (Activity)Activator.CreateInstance(launcher);
@@ -218,7 +221,8 @@ namespace Android.Simulation
         }
 
         /// <summary>
-        /// A tag in the field reaches the reader callback on a background thread, as on a phone.
+        /// A tag in the field reaches the reader callback on a background thread, as on a phone; polling
+        /// finds it only after the main thread's current work.
         /// </summary>
         private void DiscoverTag()
         {
@@ -226,7 +230,7 @@ namespace Android.Simulation
             var readerCallback = _readerCallback;
             if (tag != null && (tag.Chip == null || tag.Chip.IsInField) && readerCallback != null && Nfc == NfcHardware.On)
             {
-                Task.Run(() => readerCallback.OnTagDiscovered(tag));
+                MainLoop.Post(() => Task.Run(() => readerCallback.OnTagDiscovered(tag)));
             }
         }
 

@@ -157,7 +157,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             {
                 if (_tagToWrite != null)
                 {
-                    MeasureUnits measUnit = MeasUnit.Equals(Resources.MeasUnit_Metric) ? Infrastructure.Nfc.Tag.MeasureUnits.Metric : Infrastructure.Nfc.Tag.MeasureUnits.Imperial;
+                    MeasureUnits measUnit = MeasUnit == Resources.MeasUnit_Metric ? Infrastructure.Nfc.Tag.MeasureUnits.Metric : Infrastructure.Nfc.Tag.MeasureUnits.Imperial;
 
                     return !(_tagToWrite.Firstname.Equals(Firstname) &&
                              _tagToWrite.Lastname.Equals(Lastname) &&
@@ -294,6 +294,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             RecalibrationDate = new DateTime(_tagToWrite.ReCalibDate_Year, _tagToWrite.ReCalibDate_Month,
                                              _tagToWrite.ReCalibDate_Day);
             _arePropertiesSynchWithTagRawData = true;
+            RaisePropertyChanged(nameof(Modified));
         }
 
         #endregion
