@@ -24,11 +24,17 @@ namespace Android.Simulation
 
         public bool IsCurrentThread => Thread.CurrentThread == _thread;
 
+        /// <summary>
+        /// Work posted after the loop has ended is dropped, as on a phone whose app has gone.
+        /// </summary>
         public void Post(Action action)
         {
-            if (!_queue.IsAddingCompleted)
+            try
             {
                 _queue.Add(action);
+            }
+            catch (InvalidOperationException)
+            {
             }
         }
 
