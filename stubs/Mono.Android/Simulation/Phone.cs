@@ -107,6 +107,7 @@ namespace Android.Simulation
             {
                 // As on Xamarin.Android, the app's main thread starts in the culture of the phone's locale.
                 CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo(Locale);
+                // A started app shows no popup of an earlier run.
                 PopupNavigation.Instance.PopAllAsync();
                 Android.App.Application.Context = new Android.App.Application();
                 ForegroundActivity = (Activity)Activator.CreateInstance(launcher);

@@ -2,6 +2,7 @@
 // (Views.XPage gives ViewModels.XPageViewModel), built by the container with a navigation service of its own.
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Prism.Ioc;
@@ -11,9 +12,8 @@ namespace Prism.Navigation
 {
     public class PageNavigationService : INavigationService
     {
-        // One navigation at a time: one asked for during another waits for it to finish.
-        private static readonly SemaphoreSlim _navigationLock = new SemaphoreSlim(1, 1);
-        private static bool _isNavigating;
+        // One navigation at a time in an app: one asked for during another waits for it to finish.
+        private static readonly ConditionalWeakTable<Application, SemaphoreSlim> _navigationLocks = new ConditionalWeakTable<Application, SemaphoreSlim>();
 
         private readonly IContainerProvider _container;
 
@@ -112,7 +112,7 @@ namespace Prism.Navigation
         /// </summary>
         protected static void OnSystemPopped(Page popped, Page top)
         {
-            if (_isNavigating)
+            if (NavigationLock.CurrentCount == 0)
             {
                 return;
             }
@@ -123,10 +123,12 @@ namespace Prism.Navigation
             OnNavigatedTo(top, parameters);
         }
 
+        private static SemaphoreSlim NavigationLock => _navigationLocks.GetValue(Application.Current, application => new SemaphoreSlim(1, 1));
+
         private static async Task<INavigationResult> RunAsync(Func<Task> navigation)
         {
-            await _navigationLock.WaitAsync();
-            _isNavigating = true;
+            var navigationLock = NavigationLock;
+            await navigationLock.WaitAsync();
             try
             {
                 await navigation();
@@ -138,8 +140,7 @@ namespace Prism.Navigation
             }
             finally
             {
-                _isNavigating = false;
-                _navigationLock.Release();
+                navigationLock.Release();
             }
         }
 

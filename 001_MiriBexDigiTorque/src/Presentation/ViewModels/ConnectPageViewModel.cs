@@ -118,7 +118,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
                         // request.
                         e.ReadTag.SetupRawData();
 
-                        // Any result other than Success counts as a failure and leaves the page
+                        // Any result other than DoneOK counts as a failure and leaves the page
                         // waiting for another tap.
                         if (await _nfcDevice.RequestWriteSettingsToTagAsync(e.ReadTag, _nfcWriteMode) == NfcResult.DoneOK)
                         {
