@@ -158,7 +158,8 @@ namespace MiriBex.DigiTorque.Tests
                 session.Present("tool", TagImages.Sample(), commandsUntilRemoved: 20);
                 session.WaitFor("Failed");
                 session.WaitFor("<image connect.png>");
-                Assert.Equal(("Bernadet", "Muster"), (TagImages.Parse(session.Memory("tool")).Firstname, TagImages.Parse(session.Memory("tool")).Lastname));
+                var tool = TagImages.Parse(session.Memory("tool"));
+                Assert.Equal(("Bernadet", "Muster"), (tool.Firstname, tool.Lastname));
             }
         }
     }
