@@ -27,9 +27,7 @@ namespace MiriBex.DigiTorque.Tests
         public void InformationShowsTheLastSettingInTheToolsStepsAndUnit(MeasureUnits unit, byte type, uint lastSetting, string text)
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            var tag = new DigiTorqueNfcATag(new byte[7]);
-            tag.AppendRawData(TagImages.Sample());
-            tag.ParseRawData();
+            var tag = TagImages.Parse(TagImages.Sample());
             tag.MeasUnit = unit;
             tag.TypeMeas = type;
             tag.LastSetting = lastSetting;
