@@ -142,11 +142,20 @@ namespace Android.Simulation
         }
 
         /// <summary>
-        /// The back key: it leaves another app's activity, else goes to the app's.
+        /// The back key: it cancels an open date dialog, else the top alert, else leaves another app's
+        /// activity, else goes to the app's.
         /// </summary>
         public void PressBack()
         {
-            if (OtherActivity != null)
+            if (DateDialog != null)
+            {
+                DateDialog = null;
+            }
+            else if (_alerts.Count > 0)
+            {
+                AnswerAlert(false);
+            }
+            else if (OtherActivity != null)
             {
                 OtherActivity = null;
                 ForegroundActivity.Resume();
