@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text;
 using MiriBex.DigiTorque.Infrastructure.Nfc.Tag;
 using Xunit;
 
@@ -93,15 +92,16 @@ namespace MiriBex.DigiTorque.Tests
             tag.ParseRawData();
             tag.Firstname = "ABCDEFGHIJKLMNOPQRSTUVWXY";
             tag.Division = "ÄÄÄÄÄÄÄÄÄÄÄÄ";
+            tag.Password = "€€€€€";
 
-            tag.SetupRawData();
+            Assert.True(tag.SetupRawData());
             var copy = new DigiTorqueNfcATag(tag);
 
             Assert.Equal("ABCDEFGHIJKLMNOPQRST", copy.Firstname);
             Assert.Equal("Muster", copy.Lastname);
-            Assert.True(Encoding.UTF8.GetByteCount(copy.Division) <= NfcMemoryMap.Division_len);
-            Assert.StartsWith("ÄÄÄÄ", copy.Division);
+            Assert.Equal("ÄÄÄÄÄÄÄÄÄÄ", copy.Division);
             Assert.Equal("INV-0042", copy.InternalDescription);
+            Assert.Equal("€€", copy.Password);
         }
     }
 }

@@ -106,10 +106,12 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc.Tag
         {
             byte[] byteBuffer = new byte[length];
             int byteCount = Encoding.UTF8.GetByteCount(value);
-            // Drops as many characters as there are excess bytes, which only works when each
-            // dropped character is one byte.
-            if (byteCount > length)
-                value = value.Substring(0, value.Length - (byteCount - length));
+            // Drops one character at a time from the end, however many bytes each takes.
+            while (byteCount > length)
+            {
+                value = value.Substring(0, value.Length - 1);
+                byteCount = Encoding.UTF8.GetByteCount(value);
+            }
 
             // Also caps the character count at the slot size.
             int valueLength = value.Length >= length ? length : value.Length;
