@@ -1,5 +1,7 @@
+using System;
 using System.Threading;
 using Android.Simulation;
+using MiriBex.DigiTorque.Infrastructure.Nfc.Tag;
 using Xunit;
 
 namespace MiriBex.DigiTorque.Tests
@@ -78,6 +80,24 @@ namespace MiriBex.DigiTorque.Tests
                 {
                     Assert.Contains(value, screen);
                 }
+            }
+        }
+
+        [Fact]
+        public void AToolWithoutDatesStillOpensInformationAndSettings()
+        {
+            var image = TagImages.Sample();
+            Array.Clear(image, NfcMemoryMap.CalibrationDate_index, NfcMemoryMap.CalibrationDate_len);
+            Array.Clear(image, NfcMemoryMap.ReCalibrationDate_index, NfcMemoryMap.ReCalibrationDate_len);
+            using (var session = new AppSession())
+            {
+                session.ReadTool(image);
+                session.Do("tap Information");
+                session.WaitFor("Firmware\nV12.03");
+                session.Do("back");
+                session.WaitFor("[2] button: Settings");
+                session.Do("tap Settings");
+                session.WaitFor("[1] entry: Anna");
             }
         }
 

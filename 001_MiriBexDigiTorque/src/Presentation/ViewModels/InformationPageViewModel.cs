@@ -447,12 +447,19 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
         }
 
         /// <summary>
-        /// The DateTime constructor throws ArgumentOutOfRangeException for an impossible date, such
-        /// as month 0 or year 0. "d" prints the current culture's short date.
+        /// An impossible date, such as month 0 or year 0 on a tool that was never recalibrated, shows
+        /// as empty text. "d" prints the current culture's short date.
         /// </summary>
         private string GetDisplayDate(ushort year, byte month, byte day)
         {
-            return $"{new DateTime(year, month, day):d}";
+            try
+            {
+                return $"{new DateTime(year, month, day):d}";
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                return string.Empty;
+            }
         }
     }
 }

@@ -230,17 +230,14 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
                 SetPropertiesFromTag();
             }
 
-            else if (parameters.TryGetValue("SuccesfullWritten", out bool succesfullWriting))
+            else if (parameters.TryGetValue("SuccesfullWritten", out bool succesfullWriting) && succesfullWriting)
             {
                 _arePropertiesSynchWithTagRawData = true;
                 _tagToWrite.SetupRawData();
                 _currentTag = new DigiTorqueNfcATag(_tagToWrite);
                 RaisePropertyChanged(nameof(Modified));
 
-                if (succesfullWriting)
-                {
-                    await _navigationService.GoBackAsync();
-                }
+                await _navigationService.GoBackAsync();
             }
         }
 
@@ -291,8 +288,16 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             Division = _tagToWrite.Division;
             InternalDescription = _tagToWrite.InternalDescription;
             MeasUnit = (int)_tagToWrite.MeasUnit == 0 ? Resources.MeasUnit_Metric : Resources.MeasUnit_Imperial;
-            RecalibrationDate = new DateTime(_tagToWrite.ReCalibDate_Year, _tagToWrite.ReCalibDate_Month,
-                                             _tagToWrite.ReCalibDate_Day);
+            try
+            {
+                RecalibrationDate = new DateTime(_tagToWrite.ReCalibDate_Year, _tagToWrite.ReCalibDate_Month,
+                                                 _tagToWrite.ReCalibDate_Day);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // An impossible date, such as on a tool that was never recalibrated, leaves the
+                // date unset until one is chosen.
+            }
             _arePropertiesSynchWithTagRawData = true;
             RaisePropertyChanged(nameof(Modified));
         }
