@@ -147,7 +147,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
                     IsValid = false;
                 }
             }
-            else if(parameters.TryGetValue("SuccesfullWritten", out bool success))
+            else if(parameters.TryGetValue("SuccesfullWritten", out bool success) && success)
             {
                 // Raw data is set up before copying, so _currentTag reflects what was written.
                 _tagToWrite.SetupRawData();

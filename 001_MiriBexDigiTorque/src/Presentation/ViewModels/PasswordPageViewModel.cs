@@ -68,7 +68,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
                 _tagToWrite = new DigiTorqueNfcATag(tag);
             }
 
-            else if (parameters.TryGetValue("SuccesfullWritten", out bool succesfullWriting))
+            else if (parameters.TryGetValue("SuccesfullWritten", out bool succesfullWriting) && succesfullWriting)
             {
                 _tagToWrite.SetupRawData();
                 _currentTag = new DigiTorqueNfcATag(_tagToWrite);
