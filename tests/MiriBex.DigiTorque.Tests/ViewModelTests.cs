@@ -39,6 +39,18 @@ namespace MiriBex.DigiTorque.Tests
         }
 
         [Fact]
+        public async Task HomeOpensNoProtectedPageBeforeATagArrives()
+        {
+            using (var session = new AppSession())
+            {
+                await session.Phone.MainLoop.Invoke(() => ((Prism.Unity.PrismApplication)Application.Current).Container.Resolve<INavigationService>().NavigateAsync("AppNavigationPage/HomePage"));
+
+                session.Do("tap Settings");
+                Assert.Contains("[2] button: Settings", session.Screen);
+            }
+        }
+
+        [Fact]
         public async Task EveryPageIsBuiltFromCompiledXamlWithItsViewModel()
         {
             using (var session = new AppSession())

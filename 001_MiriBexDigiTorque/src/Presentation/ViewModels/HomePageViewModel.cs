@@ -169,10 +169,16 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
         }
 
         /// <summary>
-        /// Precondition: a tag has been received. Its HasPassword decides the route.
+        /// The tag's HasPassword decides the route; without a tag, as for Information, nothing
+        /// happens.
         /// </summary>
         private Task<INavigationResult> NavigateUsingPasswordAsync(string targetPage)
         {
+            if (_digiTorqueNfcATag == null)
+            {
+                return Task.FromResult<INavigationResult>(null);
+            }
+
             string goPage = null;
             var param = new NavigationParameters
             {
