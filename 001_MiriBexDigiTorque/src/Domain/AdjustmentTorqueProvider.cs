@@ -56,7 +56,8 @@ namespace MiriBex.DigiTorque.Domain
         }
 
         /// <summary>
-        /// Each upper limit is four times the lower one, e.g. 3.4 and 12.8 for type 3.
+        /// Each lower limit is the bottom of the tool's range and each upper limit four fifths of its
+        /// top, e.g. 3.4 and 12.8 for type 3 (3.4-16 Nm).
         /// </summary>
         private double GetUpperMetric(byte typeMeas)
         {

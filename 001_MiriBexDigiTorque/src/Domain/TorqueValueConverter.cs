@@ -47,8 +47,8 @@ namespace MiriBex.DigiTorque.Domain
 
             switch (nfcModel.TypeMeas)
             {
-                // Every type's upper limit scales to the same raw value: 40×10000, 160×2000,
-                // 4×100000, 12.8×50000 are all 400000.
+                // The raw scale is the one the tool's last setting uses: the upper limits 40×10000,
+                // 160×2000, 4×100000 and 12.8×50000 give 400000, 320000, 400000 and 640000.
                 case 0: rawValue = metricValue * 10000.0; break;
                 case 1: rawValue = metricValue * 2000.0; break;
                 case 2: rawValue = metricValue * 100000.0; break;
