@@ -34,6 +34,9 @@ namespace MiriBex.DigiTorque.Tests
                 var file = Path.Combine(phone.ExternalCacheFolder, "docview", "manual.pdf");
                 Assert.Equal("file:///" + file, docView.GetMediaUrl("manual.pdf"));
                 Assert.Equal("content of manual.pdf", File.ReadAllText(file));
+                // An entry the zip lacks gives no file, also when asked again.
+                Assert.Equal("", docView.GetMediaUrl("missing.pdf"));
+                Assert.Equal("", docView.GetMediaUrl("missing.pdf"));
 
                 docView.OpenMediaFile("movie.mp4");
                 Assert.Equal("activity: android.intent.action.VIEW content://com.miribex.digitorque.provider/docview/movie.mp4 video/*", Assert.Single(reports));

@@ -151,6 +151,9 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
             catch (System.Exception ex)
             {
                 var msg = ex.Message;
+                // A file left partly written would pass for the document on every later call.
+                if (File.Exists(destinationFile))
+                    File.Delete(destinationFile);
                 ret = false;
             }
 
@@ -180,8 +183,10 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
                     break;
                 case ".jpg":
                 case ".jpeg":
-                case ".png":
                     type = "image/jpeg";
+                    break;
+                case ".png":
+                    type = "image/png";
                     break;
                 default:
                     type = "*/*";
