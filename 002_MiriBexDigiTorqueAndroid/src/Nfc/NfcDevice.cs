@@ -65,6 +65,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
             // Play audio.
             MediaPlayer mediaPlayer = MediaPlayer.Create(global::Android.App.Application.Context, Resource.Raw.Error);
+            mediaPlayer.Completion += (sender, e) => mediaPlayer.Release();
             mediaPlayer.Start();
         }
 
@@ -75,6 +76,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
             // Play audio.
             MediaPlayer mediaPlayer = MediaPlayer.Create(global::Android.App.Application.Context, Resource.Raw.Confirm);
+            mediaPlayer.Completion += (sender, e) => mediaPlayer.Release();
             mediaPlayer.Start();
         }
 

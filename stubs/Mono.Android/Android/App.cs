@@ -127,6 +127,22 @@ namespace Android.Media
             return name != null && name.StartsWith("raw/") ? new MediaPlayer(name.Substring(4)) : null;
         }
 
-        public void Start() => Phone.Current.Report("sound: " + _sound);
+        /// <summary>
+        /// Raised on the main thread when the sound has played; the phone's sounds are silent, so at once.
+        /// </summary>
+        public event EventHandler Completion;
+
+        public void Start()
+        {
+            Phone.Current.Report("sound: " + _sound);
+            Phone.Current.MainLoop.Post(() => Completion?.Invoke(this, EventArgs.Empty));
+        }
+
+        /// <summary>
+        /// Frees the player; the phone holds nothing for a sound that has played.
+        /// </summary>
+        public void Release()
+        {
+        }
     }
 }
