@@ -176,46 +176,46 @@ namespace MiriBex.DigiTorque.Android.Nfc
                             // Write the personalization: owner texts, unit and recalibration date.
                             case NfcWriteMode.Personalization:
                                 // Let's do it step by step of PAGE_LEN.
-                                for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.Firstname_len / tagToWrite.PageLen; ++i)
                                 {
                                     // Offsets are byte offsets into RawData, and page number =
                                     // offset / PageLen. For example, if PageLen were 4, offset 60
                                     // gives pages 15..19 (20 / 4 = 5 pages). Integer division
                                     // assumes every offset and length is a multiple of PageLen.
-                                    int pageNr = (60 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 60 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.Firstname_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.Firstname_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.Lastname_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (80 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 80 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.Lastname_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.Lastname_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.Company_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (100 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 100 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.Company_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.Company_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.Division_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (120 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 120 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.Division_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.Division_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 20 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.InternalDesc_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (140 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 140 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.InternalDesc_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.InternalDesc_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
@@ -224,8 +224,8 @@ namespace MiriBex.DigiTorque.Android.Nfc
                                 // whatever PageLen is.
                                 for (int i = 0; i < 1; ++i)
                                 {
-                                    int pageNr = (28 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 28 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.SI_IMP_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.SI_IMP_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
@@ -233,10 +233,10 @@ namespace MiriBex.DigiTorque.Android.Nfc
                                 // Pages are written in this order. An IOException partway through
                                 // leaves the earlier pages written and the later ones unchanged,
                                 // and the result is ConnectionLost.
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.ReCalibrationDate_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (56 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 56 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.ReCalibrationDate_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.ReCalibrationDate_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
@@ -244,10 +244,10 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
                             // Write only the password.
                             case NfcWriteMode.Password:
-                                for (int i = 0; i < 8 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.Password_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (180 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 180 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.Password_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.Password_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
@@ -257,50 +257,50 @@ namespace MiriBex.DigiTorque.Android.Nfc
                             case NfcWriteMode.Adjustment:
                                 // The calibration pages are written in this fixed order, not by
                                 // ascending address.
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CalibMeasLow_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (36 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 36 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CalibMeasLow_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CalibMeasLow_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CalibTorqueLow_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (32 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 32 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CalibTorqueLow_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CalibTorqueLow_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CalibMeasHigh_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (44 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 44 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CalibMeasHigh_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CalibMeasHigh_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CalibTorqueHigh_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (40 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 40 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CalibTorqueHigh_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CalibTorqueHigh_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CorrGain_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (48 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 48 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CorrGain_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CorrGain_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
 
-                                for (int i = 0; i < 4 / tagToWrite.PageLen; ++i)
+                                for (int i = 0; i < NfcMemoryMap.CorrOffset_len / tagToWrite.PageLen; ++i)
                                 {
-                                    int pageNr = (52 / tagToWrite.PageLen) + i;
-                                    Array.Copy(tagToWrite.RawData, 52 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                                    int pageNr = (NfcMemoryMap.CorrOffset_index / tagToWrite.PageLen) + i;
+                                    Array.Copy(tagToWrite.RawData, NfcMemoryMap.CorrOffset_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                                     writeOneBlockCmd.PageNr = (byte)pageNr;
                                     res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                                 }
@@ -311,8 +311,8 @@ namespace MiriBex.DigiTorque.Android.Nfc
                         {
                             // This page is written after the mode-specific pages, and also for
                             // modes the switch does not handle.
-                            int pageNr = (176 / tagToWrite.PageLen) + i;
-                            Array.Copy(tagToWrite.RawData, 176 + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
+                            int pageNr = (NfcMemoryMap.ValueChanged_index / tagToWrite.PageLen) + i;
+                            Array.Copy(tagToWrite.RawData, NfcMemoryMap.ValueChanged_index + (i * tagToWrite.PageLen), tmpArray, 0, tagToWrite.PageLen);
                             writeOneBlockCmd.PageNr = (byte)pageNr;
                             res = await _nfcATag.TransceiveAsync(writeOneBlockCmd.ToCmd(tmpArray));
                         }

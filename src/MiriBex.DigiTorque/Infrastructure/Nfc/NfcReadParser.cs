@@ -30,22 +30,22 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
             {
                 // Offsets are byte positions in the concatenated page data: offset 16 is the start
                 // of page 4 with 4-byte pages.
-                _nfcModel.Seriennummer = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 16);
-                _nfcModel.CalibDate_Day = _rawDataArray[20];
-                _nfcModel.CalibDate_Month = _rawDataArray[21];
-                _nfcModel.CalibDate_Year = BitConverter.EndianBitConverter.LittleEndian.ToUInt16(_rawDataArray, 22);
+                _nfcModel.Seriennummer = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.SerialNumber_index);
+                _nfcModel.CalibDate_Day = _rawDataArray[NfcMemoryMap.CalibrationDateDay_index];
+                _nfcModel.CalibDate_Month = _rawDataArray[NfcMemoryMap.CalibrationDateMonth_index];
+                _nfcModel.CalibDate_Year = BitConverter.EndianBitConverter.LittleEndian.ToUInt16(_rawDataArray, NfcMemoryMap.CalibrationDateYear_index);
                 // Only the exact marker 0xAA at offset 25 counts as valid; any other value gives
                 // false without failing the parse.
-                _nfcModel.DataValid = DataValid(25);
+                _nfcModel.DataValid = DataValid(NfcMemoryMap.DataValidPattern_index);
                 // Minor byte at 26 and major byte at 27, zero-padded: bytes 3 and 12 give
                 // "V12.03".
-                _nfcModel.SoftwareVersion = string.Format("V{0:D2}.{1:D2}", _rawDataArray[27], _rawDataArray[26]);
-                _nfcModel.CalibTorqueLow = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 32);
-                _nfcModel.CalibMeasLow = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 36);
-                _nfcModel.CalibTorqueHigh = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 40);
-                _nfcModel.CalibMeasHigh = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 44);
-                _nfcModel.CorrGain = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 48);
-                _nfcModel.CorrOffset = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 52);
+                _nfcModel.SoftwareVersion = string.Format("V{0:D2}.{1:D2}", _rawDataArray[NfcMemoryMap.SoftwareVersion_index + 1], _rawDataArray[NfcMemoryMap.SoftwareVersion_index]);
+                _nfcModel.CalibTorqueLow = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CalibTorqueLow_index);
+                _nfcModel.CalibMeasLow = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CalibMeasLow_index);
+                _nfcModel.CalibTorqueHigh = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CalibTorqueHigh_index);
+                _nfcModel.CalibMeasHigh = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CalibMeasHigh_index);
+                _nfcModel.CorrGain = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CorrGain_index);
+                _nfcModel.CorrOffset = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.CorrOffset_index);
 
                 bool parseResult1 = ParseFirstname();
                 bool parseResult2 = ParseLastname();
@@ -57,12 +57,12 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
                 bool parseResult8 = ParseMeasUnit();
                 bool parseResult9 = ParseHoodCounter();
                 bool parseResult10 = ParsePassword();
-                _nfcModel.LastSetting = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, 164);
-                _nfcModel.ValueChanged = (_rawDataArray[176] > 0);
+                _nfcModel.LastSetting = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(_rawDataArray, NfcMemoryMap.LastSetting_index);
+                _nfcModel.ValueChanged = (_rawDataArray[NfcMemoryMap.ValueChanged_index] > 0);
 
-                _nfcModel.ReCalibDate_Day = _rawDataArray[56];
-                _nfcModel.ReCalibDate_Month = _rawDataArray[57];
-                _nfcModel.ReCalibDate_Year = BitConverter.EndianBitConverter.LittleEndian.ToUInt16(_rawDataArray, 58);
+                _nfcModel.ReCalibDate_Day = _rawDataArray[NfcMemoryMap.ReCalibrationDateDay_index];
+                _nfcModel.ReCalibDate_Month = _rawDataArray[NfcMemoryMap.ReCalibrationDateMonth_index];
+                _nfcModel.ReCalibDate_Year = BitConverter.EndianBitConverter.LittleEndian.ToUInt16(_rawDataArray, NfcMemoryMap.ReCalibrationDateYear_index);
 
                 // Non-short-circuit & so every field is assigned before the result is combined; a
                 // failed text field does not stop later fields from being filled.
@@ -91,7 +91,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
             string firstname;
             // Name, company, division and description are consecutive 20-byte fields from offset
             // 60 to 159.
-            result = TryParse(60, 20, out firstname);
+            result = TryParse(NfcMemoryMap.Firstname_index, NfcMemoryMap.Firstname_len, out firstname);
             _nfcModel.Firstname = result ? firstname : string.Empty;
 
             return result;
@@ -101,7 +101,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             bool result;
             string lastname;
-            result = TryParse(80, 20, out lastname);
+            result = TryParse(NfcMemoryMap.Lastname_index, NfcMemoryMap.Lastname_len, out lastname);
             _nfcModel.Lastname = result ? lastname : string.Empty;
 
             return result;
@@ -111,7 +111,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             bool result;
             string company;
-            result = TryParse(100, 20, out company);
+            result = TryParse(NfcMemoryMap.Company_index, NfcMemoryMap.Company_len, out company);
             _nfcModel.Company = result ? company : string.Empty;
 
             return result;
@@ -121,7 +121,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             bool result;
             string division;
-            result = TryParse(120, 20, out division);
+            result = TryParse(NfcMemoryMap.Division_index, NfcMemoryMap.Division_len, out division);
             _nfcModel.Division = result ? division : string.Empty;
 
             return result;
@@ -131,7 +131,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             bool result;
             string internalDesc;
-            result = TryParse(140, 20, out internalDesc);
+            result = TryParse(NfcMemoryMap.InternalDesc_index, NfcMemoryMap.InternalDesc_len, out internalDesc);
             _nfcModel.InternalDescription = result ? internalDesc : string.Empty;
 
             return result;
@@ -143,9 +143,9 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
             _nfcModel.BatLevel = 0;
             // Values 0 to 3 are accepted; anything higher leaves BatLevel at 0 and marks the parse
             // as failed.
-            if (_rawDataArray[160] < 4)
+            if (_rawDataArray[NfcMemoryMap.BatLevel_index] < 4)
             {
-                _nfcModel.BatLevel = _rawDataArray[160];
+                _nfcModel.BatLevel = _rawDataArray[NfcMemoryMap.BatLevel_index];
                 result = true;
             }
 
@@ -156,9 +156,9 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             bool result = false;
             _nfcModel.TypeMeas = 0;
-            if (_rawDataArray[24] < 4)
+            if (_rawDataArray[NfcMemoryMap.Typ_index] < 4)
             {
-                _nfcModel.TypeMeas = _rawDataArray[24];
+                _nfcModel.TypeMeas = _rawDataArray[NfcMemoryMap.Typ_index];
                 result = true;
             }
 
@@ -168,7 +168,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         private bool ParseMeasUnit()
         {
             bool result = true;
-            switch (_rawDataArray[28])
+            switch (_rawDataArray[NfcMemoryMap.SI_IMP_index])
             {
                 case 0:
                     _nfcModel.MeasUnit = MeasureUnits.Metric;
@@ -195,7 +195,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
         {
             byte[] bytes = new byte[4];
             bytes[0] = 0;
-            Array.Copy(_rawDataArray, 161, bytes, 0, 3);
+            Array.Copy(_rawDataArray, NfcMemoryMap.HoodRemovedCounter_index, bytes, 0, NfcMemoryMap.HoodRemovedCounter_len);
             _nfcModel.HoodRemovedCounter = BitConverter.EndianBitConverter.LittleEndian.ToUInt32(bytes, 0);
 
             return true;
@@ -206,7 +206,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc
             bool result;
             string password;
             // The password is an 8-byte field at offsets 180-187.
-            result = TryParse(180, 8, out password);
+            result = TryParse(NfcMemoryMap.Password_index, NfcMemoryMap.Password_len, out password);
             _nfcModel.Password = result ? password : string.Empty;
 
             return result;

@@ -52,7 +52,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             get => _company;
             set
             {
-                if (Encoding.UTF8.GetByteCount(value) > 20)
+                if (Encoding.UTF8.GetByteCount(value) > NfcMemoryMap.Company_len)
                 {
                     RaisePropertyChanged(nameof(Company));
                     return;
@@ -70,7 +70,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             get => _division;
             set
             {
-                if (Encoding.UTF8.GetByteCount(value) > 20)
+                if (Encoding.UTF8.GetByteCount(value) > NfcMemoryMap.Division_len)
                 {
                     RaisePropertyChanged(nameof(Division));
                     return;
@@ -88,7 +88,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             get => _firstname;
             set
             {
-                if (Encoding.UTF8.GetByteCount(value) > 20)
+                if (Encoding.UTF8.GetByteCount(value) > NfcMemoryMap.Firstname_len)
                 {
                     RaisePropertyChanged(nameof(Firstname));
                     return;
@@ -106,7 +106,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             get => _internalDescription;
             set
             {
-                if (Encoding.UTF8.GetByteCount(value) > 20)
+                if (Encoding.UTF8.GetByteCount(value) > NfcMemoryMap.InternalDesc_len)
                 {
                     RaisePropertyChanged(nameof(InternalDescription));
                     return;
@@ -124,7 +124,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             get => _lastname;
             set
             {
-                if (Encoding.UTF8.GetByteCount(value) > 20)
+                if (Encoding.UTF8.GetByteCount(value) > NfcMemoryMap.Lastname_len)
                 {
                     RaisePropertyChanged(nameof(Lastname));
                     return;
@@ -287,7 +287,7 @@ namespace MiriBex.DigiTorque.Presentation.ViewModels
             Company = _tagToWrite.Company;
             Division = _tagToWrite.Division;
             InternalDescription = _tagToWrite.InternalDescription;
-            MeasUnit = (int)_tagToWrite.MeasUnit == 0 ? Resources.MeasUnit_Metric : Resources.MeasUnit_Imperial;
+            MeasUnit = _tagToWrite.MeasUnit == Infrastructure.Nfc.Tag.MeasureUnits.Metric ? Resources.MeasUnit_Metric : Resources.MeasUnit_Imperial;
             try
             {
                 RecalibrationDate = new DateTime(_tagToWrite.ReCalibDate_Year, _tagToWrite.ReCalibDate_Month,
