@@ -462,7 +462,7 @@ namespace MiriBex.DigiTorque.Android.Nfc
 
                     ReadMultiplePagesCmd cmd = new ReadMultiplePagesCmd
                     {
-                        StartPageNr = (byte)0,
+                        StartPageNr = 0,
                         EndPageNr = nbrRepeats > 1 ? (byte)(ReadMultiplePagesCmd.MaxPageCount - 1) : (byte)(DigiTorqueNfcATag.NbrOfPages - 1)
                     };
 

@@ -77,16 +77,16 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc.Tag
         /// </summary>
         public byte[] GetRawDataPageRange(int startPage, int pageCount)
         {
-            byte[] range = new byte[(int)_pageLen * pageCount];
-            Array.Copy(this.RawData, (int)_pageLen * startPage, range, 0, range.Length);
+            byte[] range = new byte[_pageLen * pageCount];
+            Array.Copy(this.RawData, _pageLen * startPage, range, 0, range.Length);
             return range;
         }
 
 
         public byte[] GetRawDataPage(int pageNbr)
         {
-            byte[] range = new byte[(int)_pageLen];
-            Array.Copy(this.RawData, (int)_pageLen * pageNbr, range, 0, (int)_pageLen);
+            byte[] range = new byte[_pageLen];
+            Array.Copy(this.RawData, _pageLen * pageNbr, range, 0, _pageLen);
             return range;
         }
 
@@ -94,7 +94,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc.Tag
         /// Pages 0 through 231 give 232 pages, so a full image is 232 * 4 = 928 bytes.
         /// </summary>
         public static byte NbrOfPages { get => (byte)(_lastPageAdr + 1); }
-        public static int RawDataLength { get => (int)(NbrOfPages * _pageLen); }
+        public static int RawDataLength { get => NbrOfPages * _pageLen; }
         public static int UidLength { get => _uidLength; }
 
         private const int _uidLength = 7;

@@ -72,7 +72,7 @@ namespace MiriBex.DigiTorque.Infrastructure.Nfc.Tag
         private void CopyMeasUnitToRawData()
         {
             // Any unit other than Metric is stored as 1.
-            _rawDataToWriteArray[NfcMemoryMap.SI_IMP_index] = ((MeasureUnits)_nfcModel.MeasUnit == MeasureUnits.Metric ? (byte)0 : (byte)1);
+            _rawDataToWriteArray[NfcMemoryMap.SI_IMP_index] = (_nfcModel.MeasUnit == MeasureUnits.Metric ? (byte)0 : (byte)1);
         }
 
         private void CopyUintToRawData(uint value, int index, int length)
