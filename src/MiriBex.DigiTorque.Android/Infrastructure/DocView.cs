@@ -60,9 +60,8 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
                     _context.StartActivity(intent);
 
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    var msg = ex.Message;
                 }
             }
         }
@@ -98,9 +97,8 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
                     File.WriteAllText(verPath, newVerText);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                var msg = ex.Message;
             }
         }
 
@@ -115,9 +113,8 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
                         File.Delete(f);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                var msg = ex.Message;
             }
         }
 
@@ -148,9 +145,8 @@ namespace MiriBex.DigiTorque.Android.Infrastructure
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                var msg = ex.Message;
                 // A file left partly written would pass for the document on every later call.
                 if (File.Exists(destinationFile))
                     File.Delete(destinationFile);
